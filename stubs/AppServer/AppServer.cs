@@ -52,7 +52,11 @@ namespace AppServerBridge.Stubs
         private static string Texto(object valor)
         {
             object[] arreglo = valor as object[];
-            return arreglo == null ? Convert.ToString(valor) : "{" + string.Join(", ", arreglo) + "}";
+            if (arreglo != null)
+            {
+                return "{" + string.Join(", ", arreglo.Select(Texto)) + "}";
+            }
+            return valor == null ? "null" : Convert.ToString(valor);
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
