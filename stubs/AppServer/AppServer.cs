@@ -25,8 +25,8 @@ namespace AppServerBridge.Stubs
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8523;
-            Open(port);
-            Console.WriteLine("Servidor de aplicaciones en net.tcp://localhost:" + port + "/AppServer");
+            ServiceHost host = Open(port);
+            Console.WriteLine("Servidor de aplicaciones en " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
