@@ -50,9 +50,8 @@ namespace AppServerBridge
         }
         /// <summary>
         /// Rebuilds the channel and logs in again with the stored input. A return of 1 from
-        /// ProgramLogin is treated as failure and raised with the server's error text. A second
-        /// transport failure inside ProgramLogin returns 0, so it is not raised here, and the
-        /// retried call runs on that channel anyway.
+        /// ProgramLogin, which a second transport failure inside it also gives, is treated as
+        /// failure and raised with the error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -308,8 +307,8 @@ namespace AppServerBridge
         #region Service Methods
         /// <summary>
         /// The input is stored before the cast, so a later reconnect replays it. Transport errors
-        /// return 0 with the error text instead of throwing, and InicializaServer relies on that to
-        /// avoid recursion.
+        /// return 1, the failed login's code, with the error text instead of throwing, and
+        /// InicializaServer relies on that to avoid recursion.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -334,13 +333,13 @@ namespace AppServerBridge
                 // data.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

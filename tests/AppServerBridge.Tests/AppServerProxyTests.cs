@@ -88,13 +88,13 @@ namespace AppServerBridge.Tests
         }
 
         [Fact]
-        public void ProgramLoginDevuelveCeroConElErrorDeTransporte()
+        public void ProgramLoginDevuelveUnoConElErrorDeTransporte()
         {
             Ingresar();
             CaerServidor();
             object salida;
             string error;
-            Assert.Equal(0, proxy.ProgramLogin(new object[] { "pepe", "clave" }, out salida, out error));
+            Assert.Equal(1, proxy.ProgramLogin(new object[] { "pepe", "clave" }, out salida, out error));
             Assert.Equal(0, salida);
             Assert.NotEmpty(error);
         }
