@@ -69,7 +69,11 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel is made on every call; the previous channel is not closed here.
+            // A new channel is made on every call; the previous one, faulted or not, is aborted.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
