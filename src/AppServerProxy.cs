@@ -36,8 +36,8 @@ namespace AppServerBridge
         /// The two Set_Appserver arguments, kept so a reconnect rebuilds the channel with the same
         /// values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_serverAddress;
+        private string g_serviceName;
         /// <summary>
         /// Inactivity message the client sees when a call fails on the transport and is not
         /// retried.
@@ -57,7 +57,7 @@ namespace AppServerBridge
         {
             // Must run before the login, because ProgramLogin goes through the channel this
             // creates.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             if ((ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1))
             {
                 throw new COMException(g_Txterror);
@@ -65,16 +65,16 @@ namespace AppServerBridge
         }
         #region IAppServerProxy custom Methods
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
             // A new channel is made on every call; the previous one, faulted or not, is aborted.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerService>(serverAddress, serviceName).Channel;
         }
 
         #endregion

@@ -11,7 +11,7 @@ namespace AppServerBridge
     [Guid("E4787A91-33D9-48D5-BEDB-B51AD44686AA")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
         #region Service Methods
         /// <summary>
         /// Returns the server's login code; a return of 1 is treated by the reconnect logic as a
