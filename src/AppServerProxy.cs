@@ -319,11 +319,10 @@ namespace AppServerBridge
             try
             {
                 g_data_in = p_data_in;
+                object[] pDataOUT;
                 // The input must be an object[]; anything else becomes an InvalidCastException and
                 // is rethrown as a COMException.
-                object[] pDataIN = (object[])p_data_in;
-                object[] pDataOUT;
-                int result = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return result;
             }
@@ -440,9 +439,8 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pArrProgramaO = (object[])pArrPrograma;
                 object[] pDataOUTO;
-                com.BuscarPathProgramaArreglo(pArrProgramaO, pStParams, pStTipUsua, pStCodUsua, out pDataOUTO);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTO);
                 pDataOUT = pDataOUTO;
             }
             catch (FaultException generic)
@@ -467,9 +465,7 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pDataINO = (object[])pDataIN;
-                int result = com.GenerarRMT(pDataINO);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException generic)
             {
@@ -493,8 +489,7 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pDataINO = (object[])pDataIN;
-                com.AsignaEmpresa(pDataINO);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException generic)
             {
@@ -521,9 +516,8 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pDataINO = (object[])pDataIN;
                 object[] pDataOUTO;
-                int result = com.EjecutarSQL(pDataINO, out pDataOUTO, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOUTO, out pStError);
                 pDataOUT = pDataOUTO;
                 return result;
             }
@@ -535,9 +529,8 @@ namespace AppServerBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pDataINO = (object[])pDataIN;
                 object[] pDataOUTO;
-                int result = com.EjecutarSQL(pDataINO, out pDataOUTO, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOUTO, out pStError);
                 pDataOUT = pDataOUTO;
                 return result;
             }
@@ -545,9 +538,8 @@ namespace AppServerBridge
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataINO = (object[])pDataIN;
                 object[] pDataOUTO;
-                int result = com.EjecutarSQL(pDataINO, out pDataOUTO, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out pDataOUTO, out pStError);
                 pDataOUT = pDataOUTO;
                 return result;
             }
@@ -562,9 +554,8 @@ namespace AppServerBridge
         {
             try
             {
-                object[] pDataINO = (object[])pDataIn;
                 object[] pDataOUTO;
-                int result = com.LocalQuery(pDataINO, out pDataOUTO, out pStError);
+                int result = com.LocalQuery((object[])pDataIn, out pDataOUTO, out pStError);
                 pDataOut = pDataOUTO;
                 return result;
             }
