@@ -58,7 +58,7 @@ namespace AppServerBridge
             // Must run before the login, because ProgramLogin goes through the channel this
             // creates.
             Set_Appserver(g_serverAddress, g_serviceName);
-            if ((ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1))
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -140,7 +140,7 @@ namespace AppServerBridge
             object[] oParam;
             // A scalar is wrapped in an object[] because the service takes Params as an array; for
             // example, 5 becomes { 5 }.
-            if (!(Params is object[]) || Params is DBNull) { oParam = new object[] { Params }; }
+            if (!(Params is object[])) { oParam = new object[] { Params }; }
             else { oParam = (object[])Params; }
 
             try
@@ -354,7 +354,7 @@ namespace AppServerBridge
         {
             object[] oDataIN;
             // DBNull is sent as { "" }; any other value must already be an object[].
-            if ((pDataIN is DBNull)) { oDataIN = new object[] { "" }; }
+            if (pDataIN is DBNull) { oDataIN = new object[] { "" }; }
             else { oDataIN = (object[])pDataIN; }
 
             try
@@ -384,7 +384,7 @@ namespace AppServerBridge
                 throw new COMException(e.GetType().FullName + e.Message);
             }
         }
-        public System.DateTime BuscarFechaServidor()
+        public DateTime BuscarFechaServidor()
         {
             try
             {
